@@ -19,6 +19,14 @@ namespace OutlookAddin42010
 		{
 		}
 
+		/// <summary>
+		/// Hands Office the object whose ribbon callbacks the ribbon XML names.
+		/// </summary>
+		public override Office.IRibbonExtensibility CreateRibbonExtensibilityObject()
+		{
+			return new OcmAddIn(this.Application);
+		}
+
 		#region VSTO generated code
 		/// <summary>
 		/// Required method for Designer support - do not modify
