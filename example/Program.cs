@@ -4,6 +4,7 @@
 //
 // Usage: Example.exe <Outlook version> [contact=<entry ID> | <other item>]... [click=<button id>]
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Office.Core;
@@ -36,6 +37,8 @@ class Program
             {
                 Console.WriteLine("clicked " + control.Id);
                 Call(ribbon, (string)button.Attribute("onAction"), control);
+                PrintReceived("desktop application", "STUB_DESKTOP_APP_OUT");
+                PrintReceived("native helper", "STUB_PUBLISH_BC_OUT");
             }
         }
         addIn.Stop();
@@ -44,6 +47,20 @@ class Program
     static object Call(object ribbon, string callback, object argument)
     {
         return ribbon.GetType().GetMethod(callback).Invoke(ribbon, new[] { argument });
+    }
+
+    // Prints, then clears, what a stand-in wrote to the file its setting names.
+    static void PrintReceived(string receiver, string setting)
+    {
+        string path = Environment.GetEnvironmentVariable(setting);
+        if (path != null && File.Exists(path))
+        {
+            foreach (string line in File.ReadAllLines(path))
+            {
+                Console.WriteLine(receiver + " received: " + line);
+            }
+            File.Delete(path);
+        }
     }
 
     class RibbonUI : IRibbonUI

@@ -55,4 +55,48 @@ public class OcmAddInTests
         Assert.Equal(visible, ocmAddIn.OnGetVisible(control));
         Assert.Equal(enabled, ocmAddIn.OnGetEnabled(control));
     }
+
+    const string Phone = "00:11:22:33:44:55/0x5a020c/Phone";
+    const string Headset = "66:77:88:99:AA:BB/0x240404/Headset";
+
+    // Clicks the button for two contacts and one other item, with the stand-ins set as given,
+    // and returns what the receiver that writes to the file named by outSetting received.
+    static string[] Click(string devices, string way, string outSetting)
+    {
+        string path = Path.GetTempFileName();
+        File.Delete(path);
+        Environment.SetEnvironmentVariable("STUB_BT_DEVICES", devices);
+        Environment.SetEnvironmentVariable("STUB_PUBLISH_BC_WAY", way);
+        Environment.SetEnvironmentVariable(outSetting, path);
+        try
+        {
+            ((OcmAddIn)Ribbon).OnPushBusinessCardClick(Control("14.0.0.4760",
+                new Outlook.ContactItem("A1"), new object(), new Outlook.ContactItem("B2")));
+            return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(outSetting, null);
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void PickerPathSendsEachContactWithThePickedPhoneToTheDesktopApplication()
+    {
+        Assert.Equal(new[] { "A1 00:11:22:33:44:55", "B2 00:11:22:33:44:55" },
+            Click(Headset + ";" + Phone, null, "STUB_DESKTOP_APP_OUT"));
+    }
+
+    [Fact]
+    public void PickerWithNoDeviceOfClassOneOrTwoSendsNothing()
+    {
+        Assert.Empty(Click(Headset, null, "STUB_DESKTOP_APP_OUT"));
+    }
+
+    [Fact]
+    public void HelperPathHandsTheHelperOnlyTheContactsEntryIds()
+    {
+        Assert.Equal(new[] { "A1", "B2" }, Click(Phone, "1", "STUB_PUBLISH_BC_OUT"));
+    }
 }
