@@ -19,7 +19,7 @@ namespace OutlookAddin42010
         private const int WM_COPYDATA = 0x004A;
 
         private IRibbonUI ribbon;
-        private Outlook.Application m_OlApplication = null;
+        private Outlook.Application m_OlApplication;
 
         public OcmAddIn( Microsoft.Office.Interop.Outlook.Application application )
         {
@@ -90,9 +90,6 @@ namespace OutlookAddin42010
 
         public bool OnGetContactMenuVisible(IRibbonControl control)
         {
-                string strID = control.Id;
-                string strControlType = control.GetType().FullName;
-
             if (control.Context is Outlook.Selection)
             {
                 Outlook.Selection selection = control.Context as Outlook.Selection;
@@ -118,7 +115,6 @@ namespace OutlookAddin42010
         /// </summary>
         public bool OnGetVisible(IRibbonControl control)
         {
-            string id = control.Id;
             bool bIsAllContacts = false;
             if (control.Context is Outlook.Selection)
             {
