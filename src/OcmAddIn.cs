@@ -93,7 +93,7 @@ namespace OutlookAddin42010
             if (control.Context is Outlook.Selection)
             {
                 Outlook.Selection selection = control.Context as Outlook.Selection;
-                string strVersion = ((Outlook.Application)selection.Application).Version;
+                string strVersion = selection.Application.Version;
                 int iPos = strVersion.IndexOf('.');
                 // Version strings look like "14.0.0.4760", so the text before the first dot gives
                 // the major number, 14 here. This throws if the string has no dot.
@@ -119,7 +119,7 @@ namespace OutlookAddin42010
             if (control.Context is Outlook.Selection)
             {
                 Outlook.Selection selection = control.Context as Outlook.Selection;
-                string strVersion = ((Outlook.Application)selection.Application).Version;
+                string strVersion = selection.Application.Version;
                 int iPos = strVersion.IndexOf('.');
                 int iMajor = int.Parse(strVersion.Substring(0, iPos));
                 if (iMajor < 14)
