@@ -115,7 +115,7 @@ namespace OutlookAddin42010
         /// </summary>
         public bool OnGetVisible(IRibbonControl control)
         {
-            bool bIsAllContacts = false;
+            bool bHasContact = false;
             if (control.Context is Outlook.Selection)
             {
                 Outlook.Selection selection = control.Context as Outlook.Selection;
@@ -131,13 +131,13 @@ namespace OutlookAddin42010
                         Outlook.ContactItem contact = selection[i] as Outlook.ContactItem;
                         if ( contact != null )
                         {
-                            bIsAllContacts = true;
+                            bHasContact = true;
                             break;
                         }
                     }
                 }
             }
-            return bIsAllContacts; 
+            return bHasContact; 
         }
 
         /// <summary>
