@@ -255,7 +255,6 @@ namespace OutlookAddin42010
                     Marshal.FreeHGlobal(ptrWSAData);
                     return;
                 }
-                wsaData = new WSADATA64();
                 Marshal.PtrToStructure(ptrWSAData, wsaData);
                 if ( wsaData.wVersion != BtUtil.MakeWord(2, 2) )
                 {
@@ -306,7 +305,6 @@ namespace OutlookAddin42010
             selDevParams.pDevices = IntPtr.Zero;
             selDevParams.cNumDevices = 0;
 
-            selDevParamsSize = Marshal.SizeOf(selDevParams);
             IntPtr ptrSelDevParams = Marshal.AllocHGlobal(selDevParamsSize);
             Marshal.StructureToPtr(selDevParams, ptrSelDevParams, false);
 
@@ -398,8 +396,7 @@ namespace OutlookAddin42010
                     // contacts.
                     copyInfo.cbData = (uint)(exportInfoList.Count * Marshal.SizeOf(new ExportInfo()));
 
-                    selDevParamsSize = Marshal.SizeOf(copyInfo);
-                    IntPtr ptrcopyInfo = Marshal.AllocHGlobal(selDevParamsSize);
+                    IntPtr ptrcopyInfo = Marshal.AllocHGlobal(Marshal.SizeOf(copyInfo));
                     Marshal.StructureToPtr(copyInfo, ptrcopyInfo, true);
 
                     // SendMessage is synchronous and WM_COPYDATA data is valid only during the
